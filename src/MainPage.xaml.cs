@@ -42,12 +42,22 @@ namespace CropTest
             // restores this as the accumulated matrix.
             oldMatrix = currentTransform.Value;
 
-            // The timer is never stopped, so every tick re-renders and publishes a new preview
-            // once per second while the page stays alive.
+            // Every tick re-renders and publishes a new preview once per second, until
+            // OnNavigatedFrom stops the timer; each visit starts a new one.
             tmr = new DispatcherTimer();
             tmr.Tick += new EventHandler(tmr_Tick);
             tmr.Interval = TimeSpan.FromSeconds( 1);
             tmr.Start();
+        }
+
+        /// <summary>
+        /// Stops the preview timer when the page is left, so returns do not pile up timers.
+        /// </summary>
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+
+            tmr.Stop();
         }
 
         void tmr_Tick(object sender, EventArgs e)
@@ -80,11 +90,12 @@ namespace CropTest
                 // Quality 100 is the highest JPEG quality; the output size equals the rendered
                 // bitmap's pixel size.
                 wb.SaveJpeg(ms, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                ms.Position = 0;
 
-                // The view model receives a stream that the finally block disposes right after
-                // this assignment, so consumers must read it during the property change
-                // notification.
+                // The view model keeps the published stream open; the finally block disposes it
+                // only when encoding or publishing failed.
                 MainVM.PreviewImage = ms;
+                ms = null;
             }
             finally
             {

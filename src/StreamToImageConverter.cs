@@ -12,8 +12,7 @@ namespace CropTest
     public class StreamToImageConverter : IValueConverter
     {
         /// <summary>
-        /// Reads the whole stream from its start at once, since the timer disposes its stream right
-        /// after the property change; a null stream gives no image.
+        /// Reads the whole stream from its start; a null stream gives no image.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
